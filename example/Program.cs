@@ -70,7 +70,7 @@ public static class Program
                 ShopScript shop = Find<ShopScript>("shop");
                 foreach (string a in args.Skip(1))
                 {
-                    if (a == "buy") shop.buy();
+                    if (a == "buy" && shop.buyGroup.GetChild(0).gameObject.activeSelf) shop.buy(); // the buy button, where it shows
                     else shop.Choose(shop.items.GetChild(int.Parse(a)).gameObject);
                     Engine.Run(2);
                 }
@@ -112,7 +112,7 @@ public static class Program
                         + ", learned " + card.GetChild(0).gameObject.activeSelf
                         + ", voice " + GameObject.Find(card.GetChild(2).GetComponent<Image>().sprite.name).GetComponent<AudioSource>().clip?.name);
                 }
-                book.GetComponent<setMyWords>().Voice(book.GetChild(0).GetChild(0).GetChild(0).GetChild(1).GetChild(1).gameObject);
+                book.GetComponent<setMyWords>().Voice(book.GetChild(0).GetChild(0).GetChild(0).GetChild(0).GetChild(1).gameObject);
                 Console.WriteLine("played: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying).Select(s => s.name + " " + s.clip.name)));
                 break;
             case "game":
@@ -124,11 +124,17 @@ public static class Program
         }
     }
 
-    // Chooses the mode on the start page, then plays the match for the simulated seconds given.
-    public static void Match(string mode, float seconds)
+    // The mode's button on the start page, then the match scene.
+    public static void OpenMatch(string mode)
     {
         GameObject.Find("Main Camera").SendMessage("OnMsg", mode);
         Engine.LoadScene("figure");
+    }
+
+    // Chooses the mode on the start page, then plays the match for the simulated seconds given.
+    public static void Match(string mode, float seconds)
+    {
+        OpenMatch(mode);
         for (int second = 0; second < seconds; second++)
         {
             if (mode == "game" && second == 2) GameObject.Find("global").SendMessage("StartGame");
