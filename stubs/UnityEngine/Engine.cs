@@ -45,10 +45,11 @@ namespace UnityEngine
             }
             StopInactive();
             if (name == null) return;
+            int kept = GameObject.all.Count;
             loading = true;
             try { scenes[name](); }
             finally { loading = false; }
-            foreach (var g in GameObject.all.ToArray()) WakeAll(g);
+            foreach (var g in GameObject.all.Skip(kept).Where(g => g.transform.parent == null).ToArray()) WakeAll(g);
         }
 
         // A fresh world for a new run: no objects, no coroutines, time at zero.
@@ -108,18 +109,8 @@ namespace UnityEngine
             else LoadScene(name);
         }
 
-        static List<MonoBehaviour> live;
-        static int liveVersion = -1;
-
-        static IEnumerable<MonoBehaviour> Live()
-        {
-            if (liveVersion != GameObject.version)
-            {
-                liveVersion = GameObject.version;
-                live = GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
-            }
-            return live.Where(c => c.enabled && !c.destroyed && c.gameObject.activeInHierarchy);
-        }
+        static IEnumerable<MonoBehaviour> Live() =>
+            GameObject.Active<MonoBehaviour>().Where(c => c.enabled && !c.destroyed && c.gameObject.activeInHierarchy);
 
         static void StartAll()
         {

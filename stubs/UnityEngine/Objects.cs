@@ -22,8 +22,7 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object o) => ((o as Component)?.gameObject ?? (GameObject)o).keep = true;
 
-        public static T[] FindObjectsOfType<T>() =>
-            GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
+        public static T[] FindObjectsOfType<T>() => GameObject.Active<T>().ToArray();
 
         public static GameObject Instantiate(GameObject original, Transform parent)
         {
@@ -90,7 +89,6 @@ namespace UnityEngine
 
         public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name;
     }
 
     public sealed class GameObject : Object
@@ -98,6 +96,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> all = new List<GameObject>();
         // Counts the changes to what exists and what is active, so that a cache can tell it is stale.
         internal static int version;
+        static readonly Dictionary<Type, (int, IList)> found = new Dictionary<Type, (int, IList)>();
         internal readonly List<Component> components = new List<Component>();
         internal bool active = true, keep;
         public int layer;
@@ -135,6 +134,14 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+
+        // The components of type T on active objects, found again once anything has changed.
+        internal static List<T> Active<T>()
+        {
+            if (!found.TryGetValue(typeof(T), out var f) || f.Item1 != version)
+                found[typeof(T)] = f = (version, all.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToList());
+            return (List<T>)f.Item2;
+        }
 
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);

@@ -40,18 +40,7 @@ namespace UnityEngine
         const float gravity = 9.81f, friction = 1f;
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        static List<Collider> colliders;
-        static int version = -1;
-
-        static List<Collider> Colliders()
-        {
-            if (version != GameObject.version)
-            {
-                version = GameObject.version;
-                colliders = GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).ToList();
-            }
-            return colliders;
-        }
+        static List<Collider> Colliders() => GameObject.Active<Collider>();
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) =>
             Raycast(origin, direction, out _, maxDistance, layerMask);
