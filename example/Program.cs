@@ -135,16 +135,18 @@ public static class Program
     public static void Match(string mode, float seconds)
     {
         OpenMatch(mode);
-        for (int second = 0; second < seconds; second++)
+        global scene = null;
+        for (int second = 0, t = 0; second < seconds; second++, t++)
         {
-            if (mode == "game" && second == 2) GameObject.Find("global").SendMessage("StartGame");
-            if (mode == "challenge" && second % 20 == 1) GameObject.Find("global").SendMessage("letterStateOn");
-            if (mode == "challenge" && second % 20 == 0 && second > 0) GameObject.Find("global").SendMessage("letterStateOff");
+            // the scene's timeline starts again with each match
+            if (!ReferenceEquals(scene, global.instance)) (scene, t) = (global.instance, 0);
+            if (mode == "game" && t == 2) scene.SendMessage("StartGame");
+            if (mode == "challenge" && t % 20 == 1) scene.SendMessage("letterStateOn");
+            if (mode == "challenge" && t % 20 == 0 && t > 0) scene.SendMessage("letterStateOff");
             Steer();
             Engine.RunSeconds(1);
-            if (second % 5 == 4) Report(second + 1);
+            if (second % 5 == 4 || second + 1 >= seconds) Report(second + 1);
         }
-        Report(seconds);
     }
 
     // The child's finger: towards the nearest letter, or back to the middle of the floor.
