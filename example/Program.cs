@@ -35,11 +35,11 @@ public static class Program
         Engine.RunSeconds(1);
     }
 
-    public static void Tap(string path, params float[] drag)
+    public static void Tap(string path, float drag)
     {
         EventHandler handler = Find<EventHandler>(path);
         handler.OnPointerDown(new PointerEventData());
-        handler.OnDrag(new PointerEventData { delta = new Vector2(drag[0], 0) });
+        handler.OnDrag(new PointerEventData { delta = new Vector2(drag, 0) });
         handler.OnPointerUp(new PointerEventData());
     }
 

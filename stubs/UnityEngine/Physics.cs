@@ -78,9 +78,10 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             List<Collider> all = Colliders();
-            List<Rigidbody> bodies = all.Select(c => c.GetComponent<Rigidbody>()).Where(b => b != null).ToList();
-            foreach (var body in bodies)
+            List<Collider> moving = all.Where(c => c.GetComponent<Rigidbody>() != null).ToList();
+            foreach (var c in moving)
             {
+                Rigidbody body = c.GetComponent<Rigidbody>();
                 Vector3 v = body.velocity;
                 float half = body.transform.localScale.y * 0.5f + 0.01f;
                 if (Raycast(body.transform.position, new Vector3(0, -1, 0), half, ~0))
@@ -93,13 +94,13 @@ namespace UnityEngine
                 body.transform.position += v * dt;
             }
             var now = new HashSet<(Collider, Collider)>();
-            var index = new Dictionary<GameObject, int>();
-            for (int i = 0; i < bodies.Count; i++) index[bodies[i].gameObject] = i;
-            for (int i = 0; i < bodies.Count; i++)
+            var index = new Dictionary<Collider, int>();
+            for (int i = 0; i < moving.Count; i++) index[moving[i]] = i;
+            for (int i = 0; i < moving.Count; i++)
                 foreach (Collider b in all)
                 {
-                    Collider a = bodies[i].GetComponent<Collider>();
-                    int j = index.GetValueOrDefault(b.gameObject, -1);
+                    Collider a = moving[i];
+                    int j = index.GetValueOrDefault(b, -1);
                     if ((j >= 0 && j <= i) || !a.Overlaps(b)) continue;
                     now.Add((a, b));
                     if (touching.Contains((a, b))) continue;
