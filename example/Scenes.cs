@@ -64,10 +64,9 @@ public static class Scenes
         camera.AddComponent<Camera>();
         camera.AddComponent<preStart>();
         camera.AddComponent<PassParameter>();
-        // the menu's buttons: each mode's button sets playMode, then the pet is put on and the start reported
+        // the menu's buttons: each mode's button sets playMode, then the start is reported; the pet stays the shop's
         foreach (string mode in new[] { "study", "challenge", "game" })
-            SetAttribute(camera, mode, "playMode", SetAttributeAction.SetType.STRING, mode, "chooseSkin");
-        SetAttribute(camera, "chooseSkin", "playerSkin", SetAttributeAction.SetType.INT, "1", "play");
+            SetAttribute(camera, mode, "playMode", SetAttributeAction.SetType.STRING, mode, "play");
         DataReportBehaviour report = camera.AddComponent<DataReportBehaviour>();
         report.BeginAction = "play";
         report.eventid = "startGame";

@@ -58,6 +58,13 @@ public class StartPageTests : Game
         Program.Tap("shop/dragArea", -60);
         Assert.Equal(before * Quaternion.Euler(0, 30, 0) * new Vector3(0, 0, 1), pets.forward);
         Assert.True(shop.r.enabled);
+
+        int mark = Events.Count;
+        Program.OpenMatch("game");
+        Engine.Run(2);
+        player.mainMenu();
+        Engine.Run(1);
+        Assert.Contains(Events.Skip(mark), e => e.StartsWith("exitGame") && e.Contains("\"pet\":\"laoshu\""));
     }
 
     [Fact]
@@ -174,14 +181,15 @@ public class StartPageTests : Game
     }
 
     [Fact]
-    public void J7_menu_actions_set_mode_and_skin()
+    public void J7_mode_button_sets_the_mode_and_keeps_the_skin()
     {
         Program.OpenStartPage();
+        PassParameter.playerSkin = 2;
         int mark = Events.Count;
         GameObject.Find("Main Camera").SendMessage("OnMsg", "challenge");
         Engine.Run(1);
         Assert.Equal("challenge", PassParameter.playMode);
-        Assert.Equal(1, PassParameter.playerSkin);
+        Assert.Equal(2, PassParameter.playerSkin);
         Assert.Contains(Events.Skip(mark), e => e.StartsWith("startGame"));
     }
 
