@@ -31,8 +31,19 @@ public static class Program
         Engine.LoadScene("splash");
         Engine.Run(1);
         Engine.LoadScene("preStart");
+        WaitForStartPage();
+    }
+
+    static void WaitForStartPage()
+    {
         Engine.RunUntil(() => Show("Panel_16_9/gold/coins") != string.Empty, 10);
         Engine.RunSeconds(1);
+    }
+
+    static void ShowGoldAndLevel()
+    {
+        Console.WriteLine("gold: " + Show("Panel_16_9/gold/coins"));
+        Console.WriteLine("level: " + Show("Panel_16_9/player/level"));
     }
 
     public static void Tap(string path, float drag)
@@ -58,8 +69,7 @@ public static class Program
                 Engine.Run(1);
                 Console.WriteLine("player id: " + PassParameter.playerId);
                 Console.WriteLine("nickname: " + Show("Panel_16_9/player/nickname"));
-                Console.WriteLine("gold: " + Show("Panel_16_9/gold/coins"));
-                Console.WriteLine("level: " + Show("Panel_16_9/player/level"));
+                ShowGoldAndLevel();
                 Console.WriteLine("exp: " + Show("Panel_16_9/player/expBar/fill/exp") + ", bar " + Find<Image>("Panel_16_9/player/expBar/fill").fillAmount);
                 Console.WriteLine("pets: " + Owned());
                 Transform board = Transform("billboard");
@@ -70,8 +80,8 @@ public static class Program
                 ShopScript shop = Find<ShopScript>("shop");
                 foreach (string a in args.Skip(1))
                 {
-                    if (a == "buy" && shop.buyGroup.GetChild(0).gameObject.activeSelf) shop.buy(); // the buy button, where it shows
-                    else shop.Choose(shop.items.GetChild(int.Parse(a)).gameObject);
+                    if (a != "buy") shop.Choose(shop.items.GetChild(int.Parse(a)).gameObject);
+                    else if (shop.buyGroup.GetChild(0).gameObject.activeSelf) shop.buy(); // the buy button; where it is hidden, nothing is pressed
                     Engine.Run(2);
                 }
                 float before = Turn(Transform("shop/pets"));
@@ -91,16 +101,19 @@ public static class Program
                 Console.WriteLine("nickname: " + PassParameter.playerNickName);
                 break;
             case "wechat":
-                GameObject wechat = GameObject.Find("wechat");
-                wechat.GetComponent<cn.sharesdk.unity3d.ShareSDK>().signedIn = new Hashtable
+                GameObject wechat = GameObject.Find("wechat"); // none once WxAuthorize.setUI has hidden the bound account's button
+                if (wechat != null)
                 {
-                    { "nickname", args[1] }, { "unionid", args[2] }, { "icon", "http://avatar.example/head/" + args[2] }
-                };
-                wechat.GetComponent<WxAuthorize>().Authorize();
-                Engine.Run(10);
+                    wechat.GetComponent<cn.sharesdk.unity3d.ShareSDK>().signedIn = new Hashtable
+                    {
+                        { "nickname", args[1] }, { "unionid", args[2] }, { "icon", "http://avatar.example/head/" + args[2] }
+                    };
+                    wechat.GetComponent<WxAuthorize>().Authorize();
+                    Engine.Run(10);
+                }
                 Console.WriteLine("player id: " + PassParameter.playerId);
                 Console.WriteLine("nickname: " + Show("Panel_16_9/player/nickname"));
-                Console.WriteLine("login button hidden: " + !wechat.activeSelf);
+                Console.WriteLine("login button hidden: " + (wechat == null || !wechat.activeSelf));
                 break;
             case "words":
                 Transform book = Transform("wordBook");
@@ -117,9 +130,15 @@ public static class Program
                 break;
             case "game":
                 Match(args.Length > 1 ? args[1] : "study", args.Length > 2 ? float.Parse(args[2]) : 30);
+                if (args.Contains("menu"))
+                {
+                    global.instance.player.mainMenu(); // the menu button, as the game-over panel's
+                    WaitForStartPage();
+                    ShowGoldAndLevel();
+                }
                 break;
             default:
-                Console.WriteLine("commands: start | shop <index>... [buy] | rename <name> | wechat <nickname> <unionid> | words | game <study|challenge|game> [seconds]");
+                Console.WriteLine("commands: start | shop <index>... [buy] | rename <name> | wechat <nickname> <unionid> | words | game <study|challenge|game> [seconds] [menu]");
                 break;
         }
     }
@@ -149,13 +168,15 @@ public static class Program
         }
     }
 
-    // The child's finger: towards the nearest letter, or back to the middle of the floor.
+    // The child's finger: towards the nearest letter (in challenge mode the one the word needs next, as
+    // Character takes them only in order), or back to the middle of the floor.
     static void Steer()
     {
         Player p = global.instance.player;
         if (p == null || !p.gameObject.activeInHierarchy) return;
         Vector3 target = new Vector3(0, 0, 0);
-        letterScript letter = letterManage.instance.letters.Where(l => l.letter != ' ')
+        int next = PassParameter.playMode == "challenge" && p.words.Count > 0 ? p.getNextChar(p.words[0]) : -1;
+        letterScript letter = letterManage.instance.letters.Where(l => l.letter != ' ' && (next == -1 || l.letter == p.words[0][next]))
             .OrderBy(l => (l.transform.position - p.transform.position).magnitude).FirstOrDefault();
         if (letter != null && p.transform.position.magnitude < 3.5f) target = letter.transform.position;
         Vector3 way = target - p.transform.position;
@@ -170,6 +191,8 @@ public static class Program
         Transform board = global.instance.billbordUI.transform;
         Console.WriteLine("ranking: " + string.Join(", ", Enumerable.Range(10, 11).Select(i => board.GetChild(i).GetComponent<Text>().text)));
         Console.WriteLine("words: " + string.Join(" ", global.instance.player.words) + ", gold " + Player.coin);
+        Console.WriteLine("fps: " + Show("canvas/fps"));
+        Console.WriteLine("eyes: " + global.instance.player.transform.GetChild(1).GetChild(0).localScale.y); // player/eyes/eyeLeft
         GameObject over = global.instance.player.gameOverUI;
         if (over != null && over.activeSelf)
             Console.WriteLine("game over: rank " + over.transform.GetChild(0).GetComponent<TextMeshProUGUI>().text
