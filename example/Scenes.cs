@@ -198,11 +198,12 @@ public static class Scenes
         world.npc = Character("npc", Obj("prefabs", null, false).transform);
         world.npc.AddComponent<NPC>();
         world.billbordUI = Obj("billboard", canvas);
-        for (int i = 0; i < 31; i++)
+        // one Graphic an object, as in Unity: the ranks' names at 10..20, their heads at 21..31
+        for (int i = 0; i < 32; i++)
         {
             GameObject row = Obj("rank" + i, world.billbordUI.transform);
-            row.AddComponent<Text>();
-            row.AddComponent<Image>();
+            if (i < 21) row.AddComponent<Text>();
+            else row.AddComponent<Image>();
         }
         Obj("WordManager").AddComponent<WordManager>().wordInfos = WordInfos("wordInfos").gameObject;
         Obj("letterManage").AddComponent<letterManage>();

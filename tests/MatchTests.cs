@@ -26,7 +26,7 @@ public class MatchTests : Game
         foreach (NPC npc in npcs)
         {
             int row = Enumerable.Range(10, 11).Single(i => board.GetChild(i).GetComponent<Text>().text == npc.showName);
-            Assert.Equal(heads[names.IndexOf(npc.showName)], board.GetChild(row + 10).GetComponent<Image>().sprite.name);
+            Assert.Equal(heads[names.IndexOf(npc.showName)], board.GetChild(row + 11).GetComponent<Image>().sprite.name);
         }
         Assert.Contains(Enumerable.Range(10, 11), i => board.GetChild(i).GetComponent<Text>().text == PassParameter.playerNickName);
     }

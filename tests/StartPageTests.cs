@@ -25,7 +25,9 @@ public class StartPageTests : Game
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "picture.jpg")));
 
         Ask("modify_exp&id=" + id + "&exp=125");
-        Reload();
+        Engine.LoadScene("preStart");
+        GameObject.Find("Panel_4_3").SetActive(false); // the other screen shape's panel, with the head picture cached
+        Engine.RunSeconds(1);
         Assert.Equal(id, PassParameter.playerId);
         Assert.Equal("LV.2", Text("Panel_16_9/player/level"));
         Assert.Equal("125/200", Text("Panel_16_9/player/expBar/fill/exp"));

@@ -22,10 +22,16 @@ public class preStart : MonoBehaviourEx
             Texture2D texture2D = new Texture2D(128, 128);
             texture2D.LoadImage(bytes);
             Sprite sprite = Sprite.Create(texture2D, new Rect(0, 0, texture2D.width, texture2D.height), new Vector2(0.5f, 0.5f));
-            GameObject.Find("Panel_16_9").transform.GetChild(1).GetChild(2).GetComponent<Image>().sprite = sprite;
-            GameObject.Find("Panel_4_3").transform.GetChild(1).GetChild(2).GetComponent<Image>().sprite = sprite;
-            GameObject.Find("Panel_16_9").transform.GetChild(1).GetChild(0).GetComponent<Text>().text = PassParameter.playerNickName;
-            GameObject.Find("Panel_4_3").transform.GetChild(1).GetChild(0).GetComponent<Text>().text = PassParameter.playerNickName;
+            if (GameObject.Find("Panel_16_9") != null)
+            {
+                GameObject.Find("Panel_16_9").transform.GetChild(1).GetChild(2).GetComponent<Image>().sprite = sprite;
+                GameObject.Find("Panel_16_9").transform.GetChild(1).GetChild(0).GetComponent<Text>().text = PassParameter.playerNickName;
+            }
+            if (GameObject.Find("Panel_4_3") != null)
+            {
+                GameObject.Find("Panel_4_3").transform.GetChild(1).GetChild(2).GetComponent<Image>().sprite = sprite;
+                GameObject.Find("Panel_4_3").transform.GetChild(1).GetChild(0).GetComponent<Text>().text = PassParameter.playerNickName;
+            }
         }
 
 

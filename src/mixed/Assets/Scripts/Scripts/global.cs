@@ -67,7 +67,7 @@ public class global : MonoBehaviourEx
                 t.GetComponent<Text>().text = Character.Characters[i - offset].showName;
                 if (player.spriteMap.ContainsKey(Character.Characters[i - offset]))
                 {
-                    billbordUI.transform.GetChild(i + offset).GetComponent<Image>().sprite = player.spriteMap[Character.Characters[i - offset]];
+                    billbordUI.transform.GetChild(i + (int)global.instance.spawnNum + 1).GetComponent<Image>().sprite = player.spriteMap[Character.Characters[i - offset]];
                 }
                 else
                 {
