@@ -133,7 +133,7 @@ public class Player : Character
             string[] headNames =heads.Split('，');
             
             int nameIndex=0;
-            for (int index = 0; index < @global.instance.spawnNum + 1; index++)
+            for (int index = 0; index < global.instance.spawnNum + 1; index++)
             {
                 NPC npc = Characters[index] as NPC;
                 if (npc != null)
@@ -154,7 +154,7 @@ public class Player : Character
                             }
                         );
                         if (false == PassParameter.playMode.Equals("game")) {
-                            @global.instance.started = true;
+                            global.instance.started = true;
                         }
                     });
                 }
@@ -163,9 +163,9 @@ public class Player : Character
     }
     protected override void FixedUpdate()
     {
-        if (!@global.instance.started)
+        if (!global.instance.started)
             return;
-        if (!@global.instance.started)
+        if (!global.instance.started)
             return;
         if (alive == false)
             return;
@@ -173,7 +173,7 @@ public class Player : Character
     }
     protected void Update()
     {
-        if (!@global.instance.started)
+        if (!global.instance.started)
             return;
         Characters.Sort((Character a, Character b) =>
             {
@@ -235,7 +235,7 @@ public class Player : Character
         }
         else if (PassParameter.playMode.Equals("challenge"))
         {
-            if (@global.instance.letterState.Equals("on"))
+            if (global.instance.letterState.Equals("on"))
             {
                 wordUI.SetActive(true);
                 string wordText = words[0].ToLower();
@@ -304,7 +304,7 @@ public class Player : Character
         if (false == PassParameter.playMode.Equals("game")){
             report.extend()["letterNum"] = bodyscale-1;
         }
-        report.Send(@global.instance);        
+        report.Send(global.instance);        
     }
     void miniGain() {
         HUDTextInfo go = new HUDTextInfo(this.transform, "+ 10金币") { Color = Color.green, Size = 50, Speed = 10, VerticalPositionOffset = 1.5f, Side = bl_Guidance.Up, FadeSpeed = 300, VerticalFactorScale = 10f };
@@ -315,15 +315,15 @@ public class Player : Character
         report.extend()["preGold"] = coin;
         report.extend()["gainGold"] = gain;
         report.extend()["Gold"] = coin+ gain;
-        report.Send(@global.instance);
+        report.Send(global.instance);
         exp += gain;
         coin += gain;
         string url = "http://game-server.example/ppg_server/xingwawa/index.php?m=xingwawa&a=modify_exp&id="+PassParameter.playerId+"&exp="+exp.ToString();
-        @global.instance.WaiteForWWW(url, (www) => {
+        global.instance.WaiteForWWW(url, (www) => {
             Debug.Log(www.text);
         });
         url = "http://game-server.example/ppg_server/xingwawa/index.php?m=xingwawa&a=modify_gold&id=" + PassParameter.playerId + "&gold=" + coin.ToString();
-        @global.instance.WaiteForWWW(url, (www) => {
+        global.instance.WaiteForWWW(url, (www) => {
             Debug.Log(www.text);
         });
     }
@@ -346,16 +346,16 @@ public class Player : Character
         report.extend()["preGold"] = coin;
         report.extend()["gainGold"] = gain;
         report.extend()["Gold"] = coin+ gain;
-        report.Send(@global.instance);
+        report.Send(global.instance);
         exp += gain;
         coin += gain;
         string url = "http://game-server.example/ppg_server/xingwawa/index.php?m=xingwawa&a=modify_exp&id="+PassParameter.playerId+"&exp="+exp.ToString();
         Debug.Log(url);
-        @global.instance.WaiteForWWW(url, (www) => {
+        global.instance.WaiteForWWW(url, (www) => {
             Debug.Log(www.text);
         });
         url = "http://game-server.example/ppg_server/xingwawa/index.php?m=xingwawa&a=modify_gold&id=" + PassParameter.playerId + "&gold=" + coin.ToString();
-        @global.instance.WaiteForWWW(url, (www) => {
+        global.instance.WaiteForWWW(url, (www) => {
             Debug.Log(www.text);
         });
         report = DataReport.Instance("completeGame");
@@ -370,8 +370,8 @@ public class Player : Character
         }
         report.extend()["exp"] = gain;
         report.extend()["gold"] = gain;
-        report.Send(@global.instance);
-        @global.instance.WaitForSeconds(5, replay);
+        report.Send(global.instance);
+        global.instance.WaitForSeconds(5, replay);
     }
     private void ShowCharacterInfo(){
         
@@ -381,7 +381,7 @@ public class Player : Character
             string[] headNames =heads.Split('，');
             
             int nameIndex=0;
-            for (int index = 0; index < @global.instance.spawnNum + 1; index++)
+            for (int index = 0; index < global.instance.spawnNum + 1; index++)
             {
                 NPC npc = Characters[index] as NPC;
                 if (npc != null)
@@ -404,7 +404,7 @@ public class Player : Character
 
                         if (false == PassParameter.playMode.Equals("game"))
                         {
-                            @global.instance.started = true;
+                            global.instance.started = true;
                         }
                     });
                 }
@@ -472,13 +472,13 @@ public class Player : Character
 
     public void replay()
     {
-        DataReport.Instance("replay_click").Send(@global.instance);
+        DataReport.Instance("replay_click").Send(global.instance);
         clear();
         SceneManager.LoadScene("figure");
     }
     public void clear()
     {
-        foreach (Action action in @global.instance.clears.Values)
+        foreach (Action action in global.instance.clears.Values)
         {
             action.Invoke();
         }

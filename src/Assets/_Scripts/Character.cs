@@ -41,8 +41,8 @@ public class Character : MonoBehaviourEx {
     public float dieTime;
     protected virtual void Start() {
         dieTime = 10000;
-        if (!@global.instance.clears.ContainsKey("Character")) {
-            @global.instance.clears["Character"] = delegate {
+        if (!global.instance.clears.ContainsKey("Character")) {
+            global.instance.clears["Character"] = delegate {
                 Characters.Clear();
             };
         }
@@ -79,7 +79,7 @@ public class Character : MonoBehaviourEx {
         return r;
     }
     protected virtual void FixedUpdate() {
-        if (!@global.instance.started) {
+        if (!global.instance.started) {
             return;
         }
         setWords();
@@ -108,7 +108,7 @@ public class Character : MonoBehaviourEx {
         if (error < -Mathf.PI) {
             error = Mathf.PI * 2 + error;
         }
-        float deltaRadius = @global.instance.turnSpeed * Time.deltaTime;
+        float deltaRadius = global.instance.turnSpeed * Time.deltaTime;
         if (Mathf.Abs(error) > deltaRadius) {
             error = Mathf.Sign(error) * deltaRadius;
         }
@@ -116,15 +116,15 @@ public class Character : MonoBehaviourEx {
         direction = new Vector2(Mathf.Cos(dirA), Mathf.Sin(dirA));
         transform.rotation = Quaternion.Euler(0, -dirA * 180 / Mathf.PI + 90, 0);
         Vector3 velocity = GetComponent<Rigidbody>().velocity;
-        if (velocity.magnitude > @global.instance.maxSpeed) {
-            GetComponent<Rigidbody>().velocity = velocity.normalized * @global.instance.maxSpeed;
+        if (velocity.magnitude > global.instance.maxSpeed) {
+            GetComponent<Rigidbody>().velocity = velocity.normalized * global.instance.maxSpeed;
         }
-        float maxwalkSpeed = @global.instance.walkSpeed;
+        float maxwalkSpeed = global.instance.walkSpeed;
         if (GetComponent<Player>() != null) {
-            maxwalkSpeed = @global.instance.playerSpeed;
+            maxwalkSpeed = global.instance.playerSpeed;
         }
         if (velocity.magnitude <= maxwalkSpeed) {
-            GetComponent<Rigidbody>().AddForce(new Vector3(direction.x, 0, direction.y) * @global.instance.force * GetComponent<Rigidbody>().mass);
+            GetComponent<Rigidbody>().AddForce(new Vector3(direction.x, 0, direction.y) * global.instance.force * GetComponent<Rigidbody>().mass);
         }
         if (transform.position.y < -1 && alive) {
             ondie();
@@ -250,9 +250,9 @@ public class Character : MonoBehaviourEx {
             transform.GetChild(0).localRotation = Quaternion.Euler(0, Mathf.Asin(Vector3.Dot(relativePos, transform.forward)) * 180 / Mathf.PI, 0);
             realBody.parent = transform.GetChild(0);
             float mass = Mathf.Pow(GetComponent<Rigidbody>().mass * c.GetComponent<Rigidbody>().mass, 0.5f);
-            GetComponent<Rigidbody>().AddForce(relativePos * @global.instance.bumperForce * mass);
+            GetComponent<Rigidbody>().AddForce(relativePos * global.instance.bumperForce * mass);
             if (bumpingCooldown <= 0 && c.bumpingCooldown < 0 && Vector3.Dot(relativePos, c.transform.forward) > 0.3f && Vector3.Dot(relativePos, transform.forward) > 0.5f) {
-                GetComponent<Rigidbody>().AddForce(new Vector3(transform.forward.x, 0, transform.forward.z) * @global.instance.attackForce * mass);
+                GetComponent<Rigidbody>().AddForce(new Vector3(transform.forward.x, 0, transform.forward.z) * global.instance.attackForce * mass);
                 c.bumpingCooldown = 0.2f;
                 if (ps != null) {
                     ps.Play();
