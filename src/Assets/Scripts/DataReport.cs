@@ -12,7 +12,7 @@ public class DataReport {
         if (!jsonData.ContainsKey("extend")) {
             jsonData["extend"] = new JsonData();
         }
-        return ((JsonData)jsonData["extend"]);
+        return jsonData["extend"];
     }
     public CoroutineEx.Context Send(MonoBehaviour m) {
         string json = "[" + jsonData.ToJson() + "]";

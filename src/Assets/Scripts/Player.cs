@@ -165,8 +165,6 @@ public class Player : Character
     {
         if (!global.instance.started)
             return;
-        if (!global.instance.started)
-            return;
         if (alive == false)
             return;
         base.FixedUpdate();
@@ -243,7 +241,6 @@ public class Player : Character
                 Transform upTr = wordUI.transform.GetChild(0);
                 Transform downTr = wordUI.transform.GetChild(1);
                 int con = 0;
-                string mode0;
                 for (int i = 0; i < upTr.childCount; i++)
                 {
                     GameObject upletter = upTr.GetChild(i).gameObject;
@@ -270,8 +267,7 @@ public class Player : Character
                         }
                         else
                         {
-                            mode0 = "refresh";
-                            downletter.SendMessage("OnMsg", mode0, SendMessageOptions.DontRequireReceiver);
+                            downletter.SendMessage("OnMsg", "refresh", SendMessageOptions.DontRequireReceiver);
                     }
                     }
                     else
@@ -340,7 +336,7 @@ public class Player : Character
         if (rank == 1) gain += 50;
         else if (rank == 2) gain += 30;
         else if (rank == 3) gain += 10;
-        GameObject.Find("nGold").GetComponent<TextMeshProUGUI>().SetText("+ " + (gain+(int)(bodyscale-1)*10).ToString());
+        GameObject.Find("nGold").GetComponent<TextMeshProUGUI>().SetText("+ " + (gain+(bodyscale-1)*10).ToString());
         DataReport report = DataReport.Instance("gain_gold");
         report.extend()["reason"] = "playGame";
         report.extend()["preGold"] = coin;

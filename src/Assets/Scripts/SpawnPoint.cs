@@ -26,7 +26,7 @@ public class SpawnPoint : MonoBehaviour
                     spawnedNum++;
                     SpawnPoint p = SpawnPoints[UnityEngine.Random.Range(0, SpawnPoints.Count)];
                     SpawnPoints.Remove(p);
-                    GameObject n = Instantiate(global.instance.npc, p.transform.position + new Vector3(UnityEngine.Random.Range(-spawnRange, spawnRange), 0, UnityEngine.Random.Range(-spawnRange, spawnRange)), p.transform.rotation);
+                    Instantiate(global.instance.npc, p.transform.position + new Vector3(UnityEngine.Random.Range(-spawnRange, spawnRange), 0, UnityEngine.Random.Range(-spawnRange, spawnRange)), p.transform.rotation);
                 }
             };
         }

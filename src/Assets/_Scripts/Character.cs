@@ -58,13 +58,12 @@ public class Character : MonoBehaviourEx {
     float bumpingCooldown;
     float bumperValid;
     public int getNextChar(string s) {
-        int r = -1;
         for (int i = 0; i < s.Length; ++i) {
             if (s[i] >= 'a') {
                 return i;
             }
         }
-        return r;
+        return -1;
     }
     public int getLostChar(string s) {
         int r = -1;

@@ -7,8 +7,7 @@ public class NPC : Character {
     public void SetShowName(string s)
     {
         showName = s;
-        string info_s = showName;
-        HUDTextInfo info = new HUDTextInfo(transform, info_s); // Create the info with a string
+        HUDTextInfo info = new HUDTextInfo(transform, showName); // Create the info with a string
         info.Color = Color.white; // Set the color
         info.Size = 30; // Set the size
         info.Speed = 0; // not going to use the movement movement (we use the HUD system)
