@@ -57,11 +57,11 @@ public class PassParameter : MonoBehaviour
             return list;
         }
         set{
-            List<string> nameList = new List<string>();
+            List<string> headNames = new List<string>();
         foreach(Sprite sprite in value){
-            nameList.Add(sprite.name);
+            headNames.Add(sprite.name);
         }
-            PlayerPrefs.SetString("heads",String.Join("，",nameList.ToArray()));
+            PlayerPrefs.SetString("heads",String.Join("，",headNames.ToArray()));
         }
     }
     void SetAttribute(SetAttributeAction s)

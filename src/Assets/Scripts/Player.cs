@@ -240,7 +240,7 @@ public class Player : Character
                 wordUI.transform.GetChild(2).GetComponent<Image>().sprite = GameObject.Find(wordText).GetComponent<wordInfo>().picture;
                 Transform upTr = wordUI.transform.GetChild(0);
                 Transform downTr = wordUI.transform.GetChild(1);
-                int con = 0;
+                int missing = 0;
                 for (int i = 0; i < upTr.childCount; i++)
                 {
                     GameObject upletter = upTr.GetChild(i).gameObject;
@@ -258,9 +258,9 @@ public class Player : Character
                         else
                         {
                             upletter.SetActive(false);
-                            con++;
+                            missing++;
                         }
-                        if (con == 1)
+                        if (missing == 1)
                         {
                             if (!downletter.GetComponent<GIF>().active)
                                 downletter.SendMessage("OnMsg", "0", SendMessageOptions.DontRequireReceiver);

@@ -152,8 +152,8 @@ public class ShopScript : MonoBehaviour
             }
         }
         string packageData = data.ToJson();
-        string url2 = "http://api.game-server.example/ppg_server/xingwawa/index.php?m=xingwawa&a=set_pet_info&id=" + PassParameter.playerId + "&pet_info=" + WWW.EscapeURL(packageData);
-        CoroutineEx.WaiteForWWW(m, url2, (www) =>
+        string url = "http://api.game-server.example/ppg_server/xingwawa/index.php?m=xingwawa&a=set_pet_info&id=" + PassParameter.playerId + "&pet_info=" + WWW.EscapeURL(packageData);
+        CoroutineEx.WaiteForWWW(m, url, (www) =>
         {
             Debug.Log(www.text);
         });

@@ -127,10 +127,10 @@ public class WxAuthorize : MonoBehaviourEx
     }
     void OnGUI()
     {
-        GUIStyle bb = new GUIStyle();
-        bb.border = new RectOffset(10, 10, 10, 10);
-        bb.fontSize = 20;       //当然，这是字体大小
-        bb.fontStyle = FontStyle.BoldAndItalic;
-        GUI.Label(new Rect(30, 10, 1000,2000), show, bb);
+        GUIStyle style = new GUIStyle();
+        style.border = new RectOffset(10, 10, 10, 10);
+        style.fontSize = 20;       //当然，这是字体大小
+        style.fontStyle = FontStyle.BoldAndItalic;
+        GUI.Label(new Rect(30, 10, 1000,2000), show, style);
     }
 }

@@ -6,16 +6,16 @@ public class setVoice : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        string[] name = voices.Split(' ');
+        string[] entries = voices.Split(' ');
         for (int i = 0; i < transform.childCount; i++)
         {
             Transform word = transform.GetChild(i);
-            foreach (string n in name)
+            foreach (string n in entries)
             {
                 if (n.StartsWith(word.name) && n.Length > 12)
                 {
-                    string picName = n.Substring(n.Length - 12);
-                    clip = Resources.Load<AudioClip>(picName);
+                    string clipName = n.Substring(n.Length - 12);
+                    clip = Resources.Load<AudioClip>(clipName);
                     
                     word.GetComponent<AudioSource>().clip = clip;
                     Debug.Log(clip.name);
