@@ -11,7 +11,7 @@ public class MatchTests : Game
     static string Over(string name) => Program.Find<TextMeshProUGUI>("canvas/gameOver/" + name).text;
 
     [Fact]
-    public void J2_opponents_picked_on_the_start_page_play_the_match()
+    public void Opponents_picked_on_the_start_page_play_the_match()
     {
         Program.OpenStartPage();
         List<string> names = PassParameter.nameList;
@@ -32,7 +32,7 @@ public class MatchTests : Game
     }
 
     [Fact]
-    public void J8_study_letters_fill_the_words()
+    public void Study_letters_fill_the_words()
     {
         int mark = Events.Count;
         StartMatch("study");
@@ -56,7 +56,7 @@ public class MatchTests : Game
     }
 
     [Fact]
-    public void J9_challenge_word_is_collected_in_order()
+    public void Challenge_word_is_collected_in_order()
     {
         StartMatch("challenge");
         string word = player.words[0];
@@ -95,7 +95,7 @@ public class MatchTests : Game
     }
 
     [Fact]
-    public void J10_battle_starts_then_a_bumped_fall_is_a_kill()
+    public void Battle_starts_then_a_bumped_fall_is_a_kill()
     {
         StartMatch("game");
         Vector3 before = player.transform.position;
@@ -115,7 +115,7 @@ public class MatchTests : Game
     }
 
     [Fact]
-    public void J11_arena_and_npcs()
+    public void Arena_and_npcs()
     {
         StartMatch("game");
         Transform floor = GameObject.Find("floor").transform;
@@ -150,7 +150,7 @@ public class MatchTests : Game
     }
 
     [Fact]
-    public void J12_the_finger_steers_the_player()
+    public void The_finger_steers_the_player()
     {
         StartMatch("study");
         player.SendMessage("OnFingerDown", new FingerDownEvent { Position = new Vector2(100, 100) });
@@ -163,7 +163,7 @@ public class MatchTests : Game
     }
 
     [Fact]
-    public void J13_game_over_rewards_replay_and_menu()
+    public void Game_over_rewards_replay_and_menu()
     {
         int mark = Events.Count;
         StartMatch("study");
@@ -208,7 +208,7 @@ public class MatchTests : Game
     }
 
     [Fact]
-    public void J15_eyes_blink_and_fps_shows()
+    public void Eyes_blink_and_fps_shows()
     {
         StartMatch("study");
         Transform left = Program.Transform("player/eyes/eyeLeft"), right = Program.Transform("player/eyes/eyeRight");

@@ -5,7 +5,7 @@ using Xunit;
 public class RuleTests : Game
 {
     [Fact]
-    public void J14_reports_every_five_minutes_and_escape_opens_the_quit_dialog()
+    public void Reports_every_five_minutes_and_escape_opens_the_quit_dialog()
     {
         int mark = Events.Count;
         Scenes.Register();

@@ -10,7 +10,7 @@ using Xunit;
 public class StartPageTests : Game
 {
     [Fact]
-    public void J1_a_guest_gets_an_account_and_returns_to_it()
+    public void A_guest_gets_an_account_and_returns_to_it()
     {
         int mark = Events.Count;
         Program.OpenStartPage();
@@ -35,7 +35,7 @@ public class StartPageTests : Game
     }
 
     [Fact]
-    public void J3_a_pet_is_chosen_bought_and_turned()
+    public void A_pet_is_chosen_bought_and_turned()
     {
         Program.OpenStartPage();
         string id = PassParameter.playerId;
@@ -91,7 +91,7 @@ public class StartPageTests : Game
     }
 
     [Fact]
-    public void J4_rename()
+    public void Rename_shows_success_and_the_new_name()
     {
         Program.OpenStartPage();
         Program.Find<InputField>("rename/input").text = "小英雄";
@@ -132,7 +132,7 @@ public class StartPageTests : Game
     }
 
     [Fact]
-    public void J5_wechat_login_binds_this_account()
+    public void Wechat_login_binds_this_account()
     {
         Program.OpenStartPage();
         string id = PassParameter.playerId, unionid = System.Guid.NewGuid().ToString("N");
@@ -162,7 +162,7 @@ public class StartPageTests : Game
     }
 
     [Fact]
-    public void J6_word_book_shows_cards_and_speaks()
+    public void Word_book_shows_cards_and_speaks()
     {
         PlayerPrefs.SetInt("dog", 1);
         Program.OpenStartPage();
@@ -183,7 +183,7 @@ public class StartPageTests : Game
     }
 
     [Fact]
-    public void J7_mode_button_sets_the_mode_and_keeps_the_skin()
+    public void Mode_button_sets_the_mode_and_keeps_the_skin()
     {
         Program.OpenStartPage();
         PassParameter.playerSkin = 2;
